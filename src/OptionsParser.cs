@@ -3,8 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Zenranix.Modeler.Utility;
-using Zenranix.Modeler.Utility.Extensions;
-using NDesk.Options;
+using Mono.Options;
 
 namespace Zenranix.MxConvert
 {
