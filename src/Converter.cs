@@ -135,34 +135,40 @@ namespace Zenranix.MxConvert
         void Convert(string inputFilePath, string outputFilePath)
         {
             // Each file gets its own random temp folder so several inputs never unpack over each
-            // other; it is removed only when every step succeeds.
+            // other; it is removed whether or not the steps succeed.
             string temporyDirectory = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-            Console.WriteLine("Unpacking the input mpk file '{0}'.", inputFilePath);
-            string mprFilePath = UnpackMpk(temporyDirectory, inputFilePath);
-            Console.WriteLine("Found the input mpr file '{0}'.", mprFilePath);
-            Console.WriteLine("Checking the version of the mpr file.");
-            string projectVersion = mprHandler.CheckMprVersion(mprFilePath);
-            Console.WriteLine("The mpr file version is '{0}'.", projectVersion);
-            Console.WriteLine("Converting the mpr file.");
-            IProject project = mprHandler.LoadMpr(mprFilePath);
-            projectHandler.SetCurrentProject(project);
-            Console.WriteLine("Checking project for errors.");
-            fileSystemSynchronizer.SynchronizeFileSystem(project);
-            IProblems projectProblems = projectHandler.CheckProject(project);
+            try {
+                Console.WriteLine("Unpacking the input mpk file '{0}'.", inputFilePath);
+                string mprFilePath = UnpackMpk(temporyDirectory, inputFilePath);
+                Console.WriteLine("Found the input mpr file '{0}'.", mprFilePath);
+                Console.WriteLine("Checking the version of the mpr file.");
+                string projectVersion = mprHandler.CheckMprVersion(mprFilePath);
+                Console.WriteLine("The mpr file version is '{0}'.", projectVersion);
+                Console.WriteLine("Converting the mpr file.");
+                IProject project = mprHandler.LoadMpr(mprFilePath);
+                projectHandler.SetCurrentProject(project);
+                Console.WriteLine("Checking project for errors.");
+                fileSystemSynchronizer.SynchronizeFileSystem(project);
+                IProblems projectProblems = projectHandler.CheckProject(project);
 
-            // The problem list is enumerated three times, once per severity; problems are reported
-            // but never stop the conversion.
-            int numberOfErrors =projectProblems.GetAllProblems().Count(p => p.Severity == ProblemSeverity.Error);
-            int numberOfWarnings =projectProblems.GetAllProblems().Count(p => p.Severity == ProblemSeverity.Warning);
-            int numberOfDeprecations =projectProblems.GetAllProblems().Count(p => p.Severity == ProblemSeverity.Deprecation);
-            Console.WriteLine($"The project contains {numberOfErrors} errors, {numberOfWarnings} warnings and {numberOfDeprecations} deprecations.");
+                // The problem list is enumerated three times, once per severity; problems are reported
+                // but never stop the conversion.
+                int numberOfErrors =projectProblems.GetAllProblems().Count(p => p.Severity == ProblemSeverity.Error);
+                int numberOfWarnings =projectProblems.GetAllProblems().Count(p => p.Severity == ProblemSeverity.Warning);
+                int numberOfDeprecations =projectProblems.GetAllProblems().Count(p => p.Severity == ProblemSeverity.Deprecation);
+                Console.WriteLine($"The project contains {numberOfErrors} errors, {numberOfWarnings} warnings and {numberOfDeprecations} deprecations.");
 
-            Console.WriteLine("Saving the converted mpr file.");
-            mprHandler.SaveMpr(project, mprFilePath);
-            Console.WriteLine("Exporting the output mpk file '{0}'.", outputFilePath);
-            ExportMpk(project, outputFilePath);
-            Console.WriteLine("Removing temporary files.");
-            fileSystem.DeleteDirectory(temporyDirectory);
+                Console.WriteLine("Saving the converted mpr file.");
+                mprHandler.SaveMpr(project, mprFilePath);
+                Console.WriteLine("Exporting the output mpk file '{0}'.", outputFilePath);
+                ExportMpk(project, outputFilePath);
+            }
+            finally {
+                Console.WriteLine("Removing temporary files.");
+                if (fileSystem.DirectoryExists(temporyDirectory)) {
+                    fileSystem.DeleteDirectory(temporyDirectory);
+                }
+            }
             Console.WriteLine();
         }
 

@@ -33,11 +33,14 @@ namespace Zenranix.MxConvert
         /// </summary>
         public void UnpackMpk(string mpkFilePath, string targetDirectory)
         {
-            foreach (ZipEntry entry in new ZipFile(mpkFilePath))
+            using (ZipFile zipFile = new ZipFile(mpkFilePath))
             {
-                if (PathUtil.IsInRootPath(Path.Combine(targetDirectory, entry.FileName), targetDirectory))
+                foreach (ZipEntry entry in zipFile)
                 {
-                    entry.Extract(targetDirectory);
+                    if (PathUtil.IsInRootPath(Path.Combine(targetDirectory, entry.FileName), targetDirectory))
+                    {
+                        entry.Extract(targetDirectory);
+                    }
                 }
             }
         }
