@@ -136,10 +136,10 @@ namespace Zenranix.MxConvert
         {
             // Each file gets its own random temp folder so several inputs never unpack over each
             // other; it is removed whether or not the steps succeed.
-            string temporyDirectory = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            string temporaryDirectory = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
             try {
                 Console.WriteLine("Unpacking the input mpk file '{0}'.", inputFilePath);
-                string mprFilePath = UnpackMpk(temporyDirectory, inputFilePath);
+                string mprFilePath = UnpackMpk(temporaryDirectory, inputFilePath);
                 Console.WriteLine("Found the input mpr file '{0}'.", mprFilePath);
                 Console.WriteLine("Checking the version of the mpr file.");
                 string projectVersion = mprHandler.CheckMprVersion(mprFilePath);
@@ -165,8 +165,8 @@ namespace Zenranix.MxConvert
             }
             finally {
                 Console.WriteLine("Removing temporary files.");
-                if (fileSystem.DirectoryExists(temporyDirectory)) {
-                    fileSystem.DeleteDirectory(temporyDirectory);
+                if (fileSystem.DirectoryExists(temporaryDirectory)) {
+                    fileSystem.DeleteDirectory(temporaryDirectory);
                 }
             }
             Console.WriteLine();
