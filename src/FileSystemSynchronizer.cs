@@ -3,6 +3,7 @@ using Zenranix.Modeler.Core;
 using Zenranix.Modeler.Main.FileSystems;
 using Zenranix.Modeler.Plugins;
 using Zenranix.Modeler.Utility;
+using Zenranix.Modeler.Utility.Progress;
 
 namespace Zenranix.MxConvert
 {
@@ -15,10 +16,9 @@ namespace Zenranix.MxConvert
         /// </summary>
         public void SynchronizeFileSystem(IProject project)
         {
-            Zenranix.Modeler.Utility.Progress.Process process = new Modeler.Utility.Progress.Process("Synchronize File System");
+            Process process = new Process("Synchronize File System");
             FileSystemPluginRegistry.Instance.AddSynchronizeStep(process, () => project);
-            var processRunner = new ProcessRunner();
-            processRunner.Run(process);
+            new ProcessRunner().Run(process);
         }
     }
 }
