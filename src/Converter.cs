@@ -153,9 +153,9 @@ namespace Zenranix.MxConvert
 
                 // The problem list is enumerated three times, once per severity; problems are reported
                 // but never stop the conversion.
-                int numberOfErrors =projectProblems.GetAllProblems().Count(p => p.Severity == ProblemSeverity.Error);
-                int numberOfWarnings =projectProblems.GetAllProblems().Count(p => p.Severity == ProblemSeverity.Warning);
-                int numberOfDeprecations =projectProblems.GetAllProblems().Count(p => p.Severity == ProblemSeverity.Deprecation);
+                int numberOfErrors = projectProblems.GetAllProblems().Count(p => p.Severity == ProblemSeverity.Error);
+                int numberOfWarnings = projectProblems.GetAllProblems().Count(p => p.Severity == ProblemSeverity.Warning);
+                int numberOfDeprecations = projectProblems.GetAllProblems().Count(p => p.Severity == ProblemSeverity.Deprecation);
                 Console.WriteLine($"The project contains {numberOfErrors} errors, {numberOfWarnings} warnings and {numberOfDeprecations} deprecations.");
 
                 Console.WriteLine("Saving the converted mpr file.");
